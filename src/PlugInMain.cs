@@ -308,6 +308,9 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
         string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
         if (path.StartsWith(@"file:\")) {
           path = path.Substring(6);
+        } else if (path.StartsWith("file:/")) {
+          // Under Mono the CodeBase file:///dir/x.dll gives file:/dir; the leading / is kept.
+          path = path.Substring(5);
         }
         return path;
       }
