@@ -78,7 +78,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       if (this.documentType != String.Empty) {
         // Setting the selection raises SelectedIndexChanged, which passes the type back to the
         // host. A name that is not in the list leaves the selection unchanged.
-        this.settingsFrame.SelectName(this.documentType);
+        this.settingsFrame?.SelectName(this.documentType);
       }
     }
     #endregion #### IScanToPDFPlugIn.Load() ####
@@ -155,12 +155,10 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       XmlDocument xmlDoc = new XmlDocument();
       // With no resolver, no external DTD or entity is fetched while the file loads.
       xmlDoc.XmlResolver = null;
-      try {
-        xmlDoc.Load(xmlFilePath);
-        XmlElement root = xmlDoc.DocumentElement;
-        this.ImportFromXmlElement(root);
-      } catch {
-      }
+      // A read or parse error reaches LoadPlugInSettings, which traces it.
+      xmlDoc.Load(xmlFilePath);
+      XmlElement root = xmlDoc.DocumentElement;
+      this.ImportFromXmlElement(root);
     }
 
     public void SaveToXMLFile(string xmlFilePath) {
@@ -172,7 +170,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
 
     public void ImportFromXmlElement(XmlElement element) {
       if (element != null) {
-        foreach (XmlElement node in element.ChildNodes) {
+        foreach (XmlNode node in element.ChildNodes) {
           if (node.LocalName == cstDocument) {
             try {
               // A missing attribute throws here and is caught, so the field keeps its previous
@@ -246,7 +244,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
     private void LoadLanguageDependentStuff(Language language) {
       Origami.Core.Trace.TraceHelper.WriteLineIf(TraceLevel.Verbose, "[DocumentTypeSelector] LoadLanguageDependentStuff (" + language + ")");
       this.plugInLanguage = language;
-      this.settingsFrame.LoadLanguageDependentStuff(language);
+      this.settingsFrame?.LoadLanguageDependentStuff(language);
     }
     #endregion #### PlugInMain.LoadLanguageDependentStuff() ####
 
