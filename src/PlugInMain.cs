@@ -175,11 +175,11 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
             try {
               // A missing attribute throws here and is caught, so the field keeps its previous
               // value. If an element repeats, the last one wins.
-              this.documentType = Convert.ToString(node.Attributes["current"].InnerText);
+              this.documentType = node.Attributes["current"].InnerText;
             } catch { }
           } else if (node.LocalName == cstDefinitions) {
             try {
-              this.relativeXmlFilesFolder = Convert.ToString(node.Attributes["folder"].InnerText);
+              this.relativeXmlFilesFolder = node.Attributes["folder"].InnerText;
             } catch { }
           }
         }
@@ -331,7 +331,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       if (nvCouple != null) {
         // The host receives the file name without its extension, which is the same name that
         // SelectName matches.
-        this.mainForm.DocumentType = (string)nvCouple.Name;
+        this.mainForm.DocumentType = nvCouple.Name;
       }
     }
 
