@@ -157,14 +157,12 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       xmlDoc.XmlResolver = null;
       // A read or parse error reaches LoadPlugInSettings, which traces it.
       xmlDoc.Load(xmlFilePath);
-      XmlElement root = xmlDoc.DocumentElement;
-      this.ImportFromXmlElement(root);
+      this.ImportFromXmlElement(xmlDoc.DocumentElement);
     }
 
     public void SaveToXMLFile(string xmlFilePath) {
       XmlDocument xmlDoc = new XmlDocument();
-      XmlElement xmlElement = this.ExportToXmlElement(xmlDoc);
-      xmlDoc.AppendChild(xmlElement);
+      xmlDoc.AppendChild(this.ExportToXmlElement(xmlDoc));
       xmlDoc.Save(xmlFilePath);
     }
 

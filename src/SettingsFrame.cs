@@ -87,16 +87,12 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
           this.settingsComboBox.BeginUpdate();
           this.settingsComboBox.Items.Clear();
 
-          string fileName;
-          NameValueCouple nvCouple;
-
           foreach (string xmlFilePath in fileList) {
-            fileName = Path.GetFileNameWithoutExtension(xmlFilePath);
+            string fileName = Path.GetFileNameWithoutExtension(xmlFilePath);
             // Default.xml is hidden unless it is the only definition file, so the list is never
             // empty while a file exists.
             if (fileName != "Default" || fileList.Length == 1) {
-              nvCouple = new NameValueCouple(fileName, xmlFilePath);
-              this.settingsComboBox.Items.Add(nvCouple);
+              this.settingsComboBox.Items.Add(new NameValueCouple(fileName, xmlFilePath));
             }
           }
           this.settingsComboBox.EndUpdate();
