@@ -18,7 +18,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
     internal Language plugInLanguage = Language.CurrentLanguage;
 
     private string plugInXmlSettingsFilePath = String.Empty;
-    private string aboluteXmlFilesFolder = String.Empty;
+    private string absoluteXmlFilesFolder = String.Empty;
     private string documentType = String.Empty;
 
     private string relativeXmlFilesFolder = String.Empty;
@@ -108,13 +108,13 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       try {
         this.LoadPlugInSettings(this.plugInXmlSettingsFilePath);
 
-        string aproximateXmlFilesFolder = this.relativeXmlFilesFolder;
+        string approximateXmlFilesFolder = this.relativeXmlFilesFolder;
         // An unset folder defaults to .\DocumentTypeSelector, resolved against the plug-in folder.
         // If anything here throws, the absolute folder stays empty and the list stays empty.
         if (this.relativeXmlFilesFolder == String.Empty) {
-          aproximateXmlFilesFolder = @"." + Path.DirectorySeparatorChar + Name;
+          approximateXmlFilesFolder = @"." + Path.DirectorySeparatorChar + Name;
         }
-        this.aboluteXmlFilesFolder = GlobalHelper.GetPathRelativeTo(aproximateXmlFilesFolder, PlugInFolder);
+        this.absoluteXmlFilesFolder = GlobalHelper.GetPathRelativeTo(approximateXmlFilesFolder, PlugInFolder);
       } catch {
       }
     }
@@ -220,7 +220,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
     private void LoadFrame(Size size) {
       try {
         // create the settings frame
-        this.settingsFrame = new SettingsFrame(this, this.aboluteXmlFilesFolder);
+        this.settingsFrame = new SettingsFrame(this, this.absoluteXmlFilesFolder);
         this.settingsFrame.Name = "settingsFrame";
         if (size.Width > 0) {
           this.settingsFrame.Width = size.Width;

@@ -19,7 +19,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
     public SettingsFrame(PlugInMain plugInMain, string xmlSettingsFileFolder) {
       this.plugInMain = plugInMain;
       InitializeComponent();
-      LoadDeviceList(xmlSettingsFileFolder, false);
+      LoadDefinitionList(xmlSettingsFileFolder, false);
     }
 
     private void InitializeComponent() {
@@ -78,7 +78,7 @@ namespace ScanToPDF.Plugin.DocumentTypeSelector {
       this.plugInMain.SelectSettings((NameValueCouple)((ComboBox)sender).SelectedItem);
     }
 
-    private void LoadDeviceList(string xmlSettingsFileFolder, bool selectFirst) {
+    private void LoadDefinitionList(string xmlSettingsFileFolder, bool selectFirst) {
       if (Directory.Exists(xmlSettingsFileFolder)) {
         string[] fileList = Directory.GetFiles(xmlSettingsFileFolder, "*.xml");
         // The list is cleared only when at least one definition file exists. An empty or missing
